@@ -1,5 +1,4 @@
 using Torritix.Services.PHome.Localization;
-using Torritix.Services.PHome.Web.Common;
 using Torritix.Services.PHome.Web.Model;
 using Torritix.Services.PHome.Web.Model.PluginService;
 using System;
@@ -8,7 +7,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.Text.RegularExpressions;
-using Torritix.Services.PHome.Common.Helper;
 
 namespace Torritix.Services.PHome.Web.Controllers
 {
