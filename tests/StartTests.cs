@@ -19,10 +19,7 @@ namespace Torritix.Services.PHome.Web.Tests
         [Fact]
         public void AdminReachesTheDefaultRoute()
         {
-            HttpResponseMessage response = site.Get("admin", "/");
-
-            Assert.NotEqual(HttpStatusCode.Unauthorized, response.StatusCode);
-            Assert.Null(response.Headers.Location);
+            Assert.Contains("<h1>Cases</h1>", site.Text("admin", "/"));
         }
 
         [Fact]

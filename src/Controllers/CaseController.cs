@@ -71,6 +71,7 @@ namespace Torritix.Services.PHome.Web.Controllers
                     result = "Failed";
                     break;
                 case OperationStatus.Success:
+                case OperationStatus.Successfull:
                     result = "Success";
                     break;
                 default:
