@@ -26,16 +26,6 @@ namespace Torritix.Services.PHome.Web.Tests
             return new JavaScriptSerializer().DeserializeObject(site.Text(user, path));
         }
 
-        private string Post(string path, params string[] form)
-        {
-            var fields = new Dictionary<string, string>();
-            for (int i = 0; i < form.Length; i += 2)
-            {
-                fields[form[i]] = form[i + 1];
-            }
-            return site.Text("admin", path, fields);
-        }
-
         [Fact]
         public void EachPageOpens()
         {
@@ -71,7 +61,7 @@ namespace Torritix.Services.PHome.Web.Tests
             var steps = new List<string>();
             for (string answer = null; answer == null || answer.Contains("#SA_100#") || answer.Contains("#DIAGNOSTICS_INSTALL_PROGRESS#");)
             {
-                answer = Post("/Device/GetCollectionStatus", "serviceTags", "ABC1234-01");
+                answer = site.Post("/Device/GetCollectionStatus", "serviceTags", "ABC1234-01");
                 steps.Add(answer);
             }
 
@@ -86,18 +76,18 @@ namespace Torritix.Services.PHome.Web.Tests
         [Fact]
         public void CredentialUpdateIsReadBackMaskedRefusedWhileAJobRunsAndReset()
         {
-            Assert.Equal("Success", Post("/Device/UpdateDeviceCredential", "CredentialType", "LINUX", "UserName", "CORP\\diag2", "Password", "new-secret", "ServiceTag", "LNX4567", "ShowEditCredentialReminder", "1"));
+            Assert.Equal("Success", site.Post("/Device/UpdateDeviceCredential", "CredentialType", "LINUX", "UserName", "CORP\\diag2", "Password", "new-secret", "ServiceTag", "LNX4567", "ShowEditCredentialReminder", "1"));
             Assert.Equal("Success|PowerEdge R650#LINUX#CORP\\\\diag2#**********", site.Text("admin", "/Device/GetDeviceDetails?deviceServiceTag=LNX4567"));
 
             site.Text("admin", "/Device/ExecuteRunDiagnosticsJob?deviceServiceTag=LNX4567&nodeId=null");
-            Assert.Equal("DiagnosticJobAlreadyRunning|LNX4567|", Post("/Device/UpdateDeviceCredential", "CredentialType", "LINUX", "UserName", "other", "Password", "**********", "ServiceTag", "LNX4567"));
+            Assert.Equal("DiagnosticJobAlreadyRunning|LNX4567|", site.Post("/Device/UpdateDeviceCredential", "CredentialType", "LINUX", "UserName", "other", "Password", "**********", "ServiceTag", "LNX4567"));
             Assert.Contains("diag2#", site.Text("admin", "/Device/GetDeviceDetails?deviceServiceTag=LNX4567"));
             for (int step = 0; step < 3; step++)
             {
-                Post("/Device/GetCollectionStatus", "serviceTags", "LNX4567");
+                site.Post("/Device/GetCollectionStatus", "serviceTags", "LNX4567");
             }
 
-            Assert.Equal("Success", Post("/Device/ResetDeviceCredential", "ServiceTag", "LNX4567"));
+            Assert.Equal("Success", site.Post("/Device/ResetDeviceCredential", "ServiceTag", "LNX4567"));
             Assert.Equal("Success|PowerEdge R650#LINUX##", site.Text("admin", "/Device/GetDeviceDetails?deviceServiceTag=LNX4567"));
             Assert.DoesNotContain("value=\"1\" checked", site.Text("admin", "/Device/EditCredential?ServiceTag=LNX4567"));
         }

@@ -84,6 +84,17 @@ namespace Torritix.Services.PHome.Web.Tests
             return response.Content.ReadAsStringAsync().Result;
         }
 
+        /// <summary>Posts the form, given as name, value, name, value..., as the seed's DISAdmin and answers the text.</summary>
+        public string Post(string path, params string[] form)
+        {
+            var fields = new Dictionary<string, string>();
+            for (int i = 0; i < form.Length; i += 2)
+            {
+                fields[form[i]] = form[i + 1];
+            }
+            return Text("admin", path, fields);
+        }
+
         public void StopService()
         {
             Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(Root, ".run", "pluginservice.pid")).Trim())).Kill();
