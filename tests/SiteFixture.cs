@@ -101,10 +101,10 @@ namespace Torritix.Services.PHome.Web.Tests
             Thread.Sleep(500);
         }
 
-        /// <summary>Starts the PluginService stand-in again, from the default seed, as run.sh does.</summary>
-        public void StartService()
+        /// <summary>Starts the PluginService stand-in again, from the default seed unless given another, as run.sh does.</summary>
+        public void StartService(string seed = "stubs/PluginService/seed.xml")
         {
-            var start = new ProcessStartInfo("mono", "stubs/PluginService/bin/Debug/net48/PluginService.exe stubs/PluginService/seed.xml") { WorkingDirectory = Root, UseShellExecute = false };
+            var start = new ProcessStartInfo("mono", "stubs/PluginService/bin/Debug/net48/PluginService.exe \"" + seed + "\"") { WorkingDirectory = Root, UseShellExecute = false };
             service = Process.Start(start);
             File.WriteAllText(Path.Combine(Root, ".run", "pluginservice.pid"), service.Id.ToString());
             for (int i = 0; i < 60; i++)
