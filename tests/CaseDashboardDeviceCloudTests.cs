@@ -6,7 +6,6 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Web;
-using System.Web.Script.Serialization;
 using Xunit;
 
 namespace Torritix.Services.PHome.Web.Tests
@@ -19,11 +18,6 @@ namespace Torritix.Services.PHome.Web.Tests
         public CaseDashboardDeviceCloudTests(SiteFixture site)
         {
             this.site = site;
-        }
-
-        private dynamic Json(string user, string path)
-        {
-            return new JavaScriptSerializer().DeserializeObject(site.Text(user, path));
         }
 
         [Fact]
@@ -39,7 +33,7 @@ namespace Torritix.Services.PHome.Web.Tests
         [Fact]
         public void CasesShowTagsCutBeforeTheHyphen()
         {
-            dynamic cases = Json("operator", "/Case/GetAllCaseDetails");
+            dynamic cases = site.Json("operator", "/Case/GetAllCaseDetails");
 
             Assert.Equal(3, cases["total"]);
             Assert.Equal(new[] { "ABC1234", "XYZ9876", "SWT1122" }, ((object[])cases["records"]).Select(c => (string)((dynamic)c)["ServiceTag"]));
@@ -66,7 +60,7 @@ namespace Torritix.Services.PHome.Web.Tests
             }
 
             Assert.Equal(new[] { "Success|ABC1234-01#SA_100#Troubleshooting started", "Success|ABC1234-01#DIAGNOSTICS_INSTALL_PROGRESS#Installing the diagnostics tool", "Success|ABC1234-01#SA_101#SA_101" }, steps);
-            dynamic device = ((object[])Json("admin", "/Device/GetAllDeviceDetails?skip=0&take=1&page=1&pageSize=1")["rows"]["Devices"]).Single();
+            dynamic device = ((object[])site.Json("admin", "/Device/GetAllDeviceDetails?skip=0&take=1&page=1&pageSize=1")["rows"]["Devices"]).Single();
             Assert.Equal("ABC1234", device["ServiceTag"]);
             Assert.Equal("01", device["NodeId"]);
             Assert.Equal("Success", device["CollectionStatus"]);
@@ -98,10 +92,10 @@ namespace Torritix.Services.PHome.Web.Tests
             Assert.Equal(string.Empty, site.Text("admin", "/Dashboard/ExecuteNetworkValidationTest?selTests="));
             Assert.Equal("Failed", site.Text("admin", "/Dashboard/ExecuteNetworkValidationTest?selTests=Internet,FTP_Server"));
 
-            dynamic rows = Json("operator", "/Dashboard/GetTestReport")["rows"];
+            dynamic rows = site.Json("operator", "/Dashboard/GetTestReport")["rows"];
             Assert.Contains(rows, (Predicate<dynamic>)(r => r["ConnectivityTestName"] == "Internet_Access_Check" && r["Status"] == "Success"));
             Assert.Contains(rows, (Predicate<dynamic>)(r => r["ConnectivityTestName"] == "FTPServer_Access_Check" && r["Status"] == "Failed"));
-            Assert.Equal(new object[] { "The FTP server cannot be reached." }, Json("operator", "/Dashboard/CheckRestException")["rows"]);
+            Assert.Equal(new object[] { "The FTP server cannot be reached." }, site.Json("operator", "/Dashboard/CheckRestException")["rows"]);
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web.Script.Serialization;
 using Xunit;
 
 namespace Torritix.Services.PHome.Web.Tests
@@ -30,7 +29,7 @@ namespace Torritix.Services.PHome.Web.Tests
 
         private IEnumerable<Dictionary<string, object>> Rows(string path)
         {
-            var rows = (object[])((Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(site.Text("admin", path)))["rows"];
+            var rows = (object[])site.Json("admin", path)["rows"];
             return rows.Cast<Dictionary<string, object>>();
         }
 

@@ -8,6 +8,7 @@ using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web.Script.Serialization;
 using Xunit;
 
 namespace Torritix.Services.PHome.Web.Tests
@@ -82,6 +83,12 @@ namespace Torritix.Services.PHome.Web.Tests
             HttpResponseMessage response = Send(user, form == null ? HttpMethod.Get : HttpMethod.Post, path, form);
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             return response.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>The JSON answer of an action, as JavaScriptSerializer reads it.</summary>
+        public dynamic Json(string user, string path)
+        {
+            return new JavaScriptSerializer().DeserializeObject(Text(user, path));
         }
 
         /// <summary>Posts the form, given as name, value, name, value..., as the seed's DISAdmin and answers the text.</summary>

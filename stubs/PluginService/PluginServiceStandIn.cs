@@ -97,7 +97,7 @@ namespace Torritix.Services.PHome.PluginService
             var results = tests.Distinct().Select(test =>
             {
                 SeedEndpoint endpoint = seed.Endpoints.FirstOrDefault(e => e.Test == test);
-                bool passed = endpoint != null && Connects(endpoint.Host, endpoint.Port);
+                bool passed = endpoint != null && Connect(endpoint.Host, endpoint.Port) == null;
                 return new ConnectivityTestResult { TestType = test, Passed = passed, ErrorCode = passed ? null : test.ToString(), TestRunDateTime = DateTime.Now };
             }).ToList();
             report.AddRange(results);
@@ -124,11 +124,6 @@ namespace Torritix.Services.PHome.PluginService
                     return socketError == null ? SocketError.HostNotFound : socketError.SocketErrorCode;
                 }
             }
-        }
-
-        private static bool Connects(string host, int port)
-        {
-            return Connect(host, port) == null;
         }
 
         // Devices, read from the managing console.
