@@ -76,11 +76,12 @@ namespace Torritix.Services.PHome.Web.Tests
         [Fact]
         public void ProxySettingsAreSavedRevokedAndChecked()
         {
-            Assert.Equal("Success|The proxy settings were saved.", site.Post("/Profile/UpdateProxySettings", "UseProxySettings", "1", "ServerAddress", "127.0.0.1", "PortNumber", "3128",
+            Assert.Equal("Success|The proxy settings were saved.", site.Post("/Profile/UpdateProxySettings", "UseProxySettings", "1", "ServerAddress", "127.0.0.1", "PortNumber", "8733",
                 "UseProxyAuthentication", "1", "UserName", "proxyuser", "Password", "p", "PasswordModified", "1"));
             string page = Page("ProxySettings");
-            Assert.Contains("name=\"PortNumber\" id=\"PortNumber\" value=\"3128\"", page);
+            Assert.Contains("name=\"PortNumber\" id=\"PortNumber\" value=\"8733\"", page);
             Assert.Contains("name=\"Password\" id=\"ProxyPassword\" value=\"**********\"", page);
+            Assert.Equal("Failed|The proxy server cannot be reached.", site.Post("/Profile/UpdateProxySettings", "UseProxySettings", "1", "ServerAddress", "127.0.0.1", "PortNumber", "9", "UserName", "", "Password", ""));
 
             Assert.Equal("InputContainsErrors|ServerAddress", site.Post("/Profile/UpdateProxySettings", "UseProxySettings", "1", "ServerAddress", "", "PortNumber", "3128", "UserName", "", "Password", ""));
             Assert.Equal("Success|The proxy settings were turned off.", site.Post("/Profile/UpdateProxySettings", "ServerAddress", "", "PortNumber", "", "UserName", "", "Password", ""));

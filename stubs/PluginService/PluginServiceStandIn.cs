@@ -503,6 +503,16 @@ namespace Torritix.Services.PHome.PluginService
             }
             proxy.Password = proxy.PasswordModified ? proxy.Password : seed.Proxy.Password;
             seed.Proxy = proxy;
+            int port;
+            SocketError? error = !proxy.UseProxySettings ? null : int.TryParse(proxy.PortNumber, out port) ? Connect(proxy.ServerAddress, port) : SocketError.AddressNotAvailable;
+            if (error != null)
+            {
+                return new ProxyTestResult
+                {
+                    OperationStatus = OperationStatus.Failed,
+                    ResultCode = error == SocketError.HostNotFound ? ProxyTestResultCode.KO_PROXY_SETTING_NAME_COULD_NOT_BE_RESOLVED : ProxyTestResultCode.KO_PROXY_CONNECTION_TIMEOUT
+                };
+            }
             return new ProxyTestResult
             {
                 OperationStatus = OperationStatus.Successfull,
