@@ -46,6 +46,29 @@ namespace Torritix.Services.PHome.Web.Tests
         }
 
         [Fact]
+        public void AnActionsFaultRedirectsToTheErrorPageOfItsType()
+        {
+            string seed = Path.Combine(SiteFixture.Root, ".run", "seed-without-console.xml");
+            File.WriteAllText(seed, File.ReadAllText(Path.Combine(SiteFixture.Root, "stubs", "PluginService", "seed.xml"))
+                .Replace("<ConsoleInstalled>true</ConsoleInstalled>", "<ConsoleInstalled>false</ConsoleInstalled>"));
+            site.StopService();
+            site.StartService(seed);
+            try
+            {
+                HttpResponseMessage response = site.Get("admin", "/Device/GetAllDeviceDetails?skip=0&take=10&page=1&pageSize=10");
+
+                Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+                Assert.Equal("/Error/Error?errorType=InvalidOMEInstallation", response.Headers.Location.OriginalString);
+                Assert.Contains(Localization.UI.Error.ERROR_MESSAGE, site.Text("admin", response.Headers.Location.OriginalString));
+            }
+            finally
+            {
+                site.StopService();
+                site.StartService();
+            }
+        }
+
+        [Fact]
         public void PlainHttpIsRefused()
         {
             HttpResponseMessage response = site.Send("admin", HttpMethod.Get, "/Case/AllCases", null, SiteFixture.Http);
