@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using Xunit;
 
@@ -111,12 +110,8 @@ namespace Torritix.Services.PHome.Web.Tests
         [Fact]
         public void RegistrationRedirectsThePagesUntilTheContactInfoIsSaved()
         {
-            string seed = Path.Combine(Path.GetTempPath(), "registration-seed.xml");
-            File.WriteAllText(seed, File.ReadAllText(Path.Combine(SiteFixture.Root, "stubs", "PluginService", "seed.xml"))
-                .Replace("<RegistrationDone>true</RegistrationDone>", "<RegistrationDone>false</RegistrationDone>")
-                .Replace("<FreshInstallation>false</FreshInstallation>", "<FreshInstallation>true</FreshInstallation>"));
-            site.StopService();
-            site.StartService(seed);
+            site.RestartService("<RegistrationDone>true</RegistrationDone>", "<RegistrationDone>false</RegistrationDone>",
+                "<FreshInstallation>false</FreshInstallation>", "<FreshInstallation>true</FreshInstallation>");
             try
             {
                 Assert.Equal("/Profile/InitialRegistration", site.Get("admin", "/Device/Devices").Headers.Location.OriginalString);
@@ -136,8 +131,7 @@ namespace Torritix.Services.PHome.Web.Tests
             }
             finally
             {
-                site.StopService();
-                site.StartService();
+                site.RestartService();
             }
         }
     }

@@ -130,6 +130,20 @@ namespace Torritix.Services.PHome.Web.Tests
             }
         }
 
+        /// <summary>Restarts the stand-in from the default seed, with each text given as old, new, old, new... replaced.</summary>
+        public void RestartService(params string[] replacements)
+        {
+            string seed = File.ReadAllText(Path.Combine(Root, "stubs", "PluginService", "seed.xml"));
+            for (int i = 0; i < replacements.Length; i += 2)
+            {
+                seed = seed.Replace(replacements[i], replacements[i + 1]);
+            }
+            string path = Path.Combine(Root, ".run", "test-seed.xml");
+            File.WriteAllText(path, seed);
+            StopService();
+            StartService(path);
+        }
+
         public void Dispose()
         {
             if (runner != null)

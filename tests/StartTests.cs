@@ -48,11 +48,7 @@ namespace Torritix.Services.PHome.Web.Tests
         [Fact]
         public void AnActionsFaultRedirectsToTheErrorPageOfItsType()
         {
-            string seed = Path.Combine(SiteFixture.Root, ".run", "seed-without-console.xml");
-            File.WriteAllText(seed, File.ReadAllText(Path.Combine(SiteFixture.Root, "stubs", "PluginService", "seed.xml"))
-                .Replace("<ConsoleInstalled>true</ConsoleInstalled>", "<ConsoleInstalled>false</ConsoleInstalled>"));
-            site.StopService();
-            site.StartService(seed);
+            site.RestartService("<ConsoleInstalled>true</ConsoleInstalled>", "<ConsoleInstalled>false</ConsoleInstalled>");
             try
             {
                 HttpResponseMessage response = site.Get("admin", "/Device/GetAllDeviceDetails?skip=0&take=10&page=1&pageSize=10");
@@ -63,8 +59,7 @@ namespace Torritix.Services.PHome.Web.Tests
             }
             finally
             {
-                site.StopService();
-                site.StartService();
+                site.RestartService();
             }
         }
 

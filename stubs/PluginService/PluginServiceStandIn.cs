@@ -126,6 +126,13 @@ namespace Torritix.Services.PHome.PluginService
             }
         }
 
+        /// <summary>As above, for a port given as text: AddressNotAvailable when it is not a number.</summary>
+        private static SocketError? Connect(string host, string port)
+        {
+            int number;
+            return int.TryParse(port, out number) ? Connect(host, number) : SocketError.AddressNotAvailable;
+        }
+
         // Devices, read from the managing console.
         private void RequireConsole()
         {
@@ -503,8 +510,7 @@ namespace Torritix.Services.PHome.PluginService
             }
             proxy.Password = proxy.PasswordModified ? proxy.Password : seed.Proxy.Password;
             seed.Proxy = proxy;
-            int port;
-            SocketError? error = !proxy.UseProxySettings ? null : int.TryParse(proxy.PortNumber, out port) ? Connect(proxy.ServerAddress, port) : SocketError.AddressNotAvailable;
+            SocketError? error = proxy.UseProxySettings ? Connect(proxy.ServerAddress, proxy.PortNumber) : null;
             if (error != null)
             {
                 return new ProxyTestResult
@@ -546,8 +552,7 @@ namespace Torritix.Services.PHome.PluginService
         {
             settings.Password = settings.PasswordModified ? settings.Password : seed.Smtp.Password;
             seed.Smtp = settings;
-            int port;
-            SocketError? error = int.TryParse(settings.Port, out port) ? Connect(settings.Domain, port) : SocketError.AddressNotAvailable;
+            SocketError? error = Connect(settings.Domain, settings.Port);
             if (error == null)
             {
                 return new SmtpTestResult { OperationStatus = OperationStatus.Successfull, ResultCode = SmtpTestResultCode.OK_TCP_CONNECTION_SUCCEED };
