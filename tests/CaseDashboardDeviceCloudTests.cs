@@ -45,6 +45,7 @@ namespace Torritix.Services.PHome.Web.Tests
             Assert.Equal("Success", site.Text("admin", "/Case/DoConnectivityTest"));
             Assert.Equal(HttpStatusCode.Unauthorized, site.Get("operator", "/Case/DoConnectivityTest").StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, site.Get("operator", "/Device/GetDeviceDetails?deviceServiceTag=XYZ9876").StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, site.Get("operator", "/Device/EditCredential?ServiceTag=XYZ9876").StatusCode);
         }
 
         [Fact]

@@ -20,15 +20,14 @@ namespace Torritix.Services.PHome.Web.Controllers
     public abstract class BaseController : Controller
     {
         /// <summary>
-        /// Retry counters are static, so they are shared by all requests and threads; concurrent
-        /// failures add to the same count.
+        /// Retry counters belong to the controller, so each request keeps its own retry budget.
         /// </summary>
-        private static int FaultExceptionCount;
-        private static int ObjectDisposedExceptionCount;
-        private static int EndpointNotFoundExceptionCount;
-        private static int MessageSecurityExceptionCount;
-        private static int OMEDllFaultExceptionCount;
-        private static int exceptionCount;
+        private int FaultExceptionCount;
+        private int ObjectDisposedExceptionCount;
+        private int EndpointNotFoundExceptionCount;
+        private int MessageSecurityExceptionCount;
+        private int OMEDllFaultExceptionCount;
+        private int exceptionCount;
 
         private LocalizationModel languageContext = new LocalizationModel();
         private SecurityModel securityContext = new SecurityModel();
@@ -85,13 +84,13 @@ namespace Torritix.Services.PHome.Web.Controllers
         /// </summary>
         protected override void ExecuteCore()
         {
+            bool actionStarted = false;
             try
             {
                 phomeCultureInfo = languageContext.GetPHomeUICulture();
-                // Only the UI culture is replaced; CurrentCulture, whose name is shown on the next
-                // line, keeps the thread's existing value.
+                // Only the UI culture is replaced; CurrentCulture keeps the thread's existing value.
                 Thread.CurrentThread.CurrentUICulture = phomeCultureInfo;
-                ViewBag.phomeCultureName = Thread.CurrentThread.CurrentCulture.DisplayName;
+                ViewBag.phomeCultureName = phomeCultureInfo.DisplayName;
                 ViewBag.IsMaintenenceMode = languageContext.MaintenenceMode;
                 MaintenenceMode = ViewBag.IsMaintenenceMode;
                 ViewBag.UserType = securityContext.GetUserType();
@@ -100,15 +99,16 @@ namespace Torritix.Services.PHome.Web.Controllers
                 // Views get 1 when a cloud API key is present and 0 otherwise, not a boolean.
                 ViewBag.IsCloudUIEnable = string.IsNullOrEmpty(cloudUIModel.CloudUIInfo.CloudApiKey) ? 0 : 1;
                 SetPageInfor(new PageInfo());
-                // Any exception thrown by the action itself also lands in the handlers below, so a
-                // failing action is rerun as well.
+                // An exception thrown once the action has started also lands in the handlers below,
+                // which then log and redirect without running the action again.
+                actionStarted = true;
                 base.ExecuteCore();
             }
             catch (MessageSecurityException eSecurity)
             {
-                // Each handler re-enters ExecuteCore recursively up to two times, giving three
-                // attempts in total before logging and redirecting to the error page.
-                if (MessageSecurityExceptionCount < 2)
+                // Before the action starts, each handler re-enters ExecuteCore recursively up to two
+                // times, giving three attempts in total before logging and redirecting to the error page.
+                if (MessageSecurityExceptionCount < 2 && !actionStarted)
                 {
                     MessageSecurityExceptionCount++;
                     ExecuteCore();
@@ -125,7 +125,7 @@ namespace Torritix.Services.PHome.Web.Controllers
                 // The backend connection is reset before the retry so the next attempt does not
                 // reuse the channel that failed.
                 languageContext.ResetConnection();
-                if (EndpointNotFoundExceptionCount < 2)
+                if (EndpointNotFoundExceptionCount < 2 && !actionStarted)
                 {
                     EndpointNotFoundExceptionCount++;
                     ExecuteCore();
@@ -139,7 +139,7 @@ namespace Torritix.Services.PHome.Web.Controllers
             }
             catch (ObjectDisposedException eDisposed)
             {
-                if (ObjectDisposedExceptionCount < 2)
+                if (ObjectDisposedExceptionCount < 2 && !actionStarted)
                 {
                     ObjectDisposedExceptionCount++;
                     ExecuteCore();
@@ -153,7 +153,7 @@ namespace Torritix.Services.PHome.Web.Controllers
             }
             catch (FaultException<InvalidOMEInstallation> eOme)
             {
-                if (OMEDllFaultExceptionCount < 2)
+                if (OMEDllFaultExceptionCount < 2 && !actionStarted)
                 {
                     OMEDllFaultExceptionCount++;
                     ExecuteCore();
@@ -167,7 +167,7 @@ namespace Torritix.Services.PHome.Web.Controllers
             }
             catch (FaultException eFault)
             {
-                if (FaultExceptionCount < 2)
+                if (FaultExceptionCount < 2 && !actionStarted)
                 {
                     FaultExceptionCount++;
                     ExecuteCore();
@@ -182,7 +182,7 @@ namespace Torritix.Services.PHome.Web.Controllers
             catch (Exception e)
             {
                 languageContext.ResetConnection();
-                if (exceptionCount < 2)
+                if (exceptionCount < 2 && !actionStarted)
                 {
                     exceptionCount++;
                     ExecuteCore();

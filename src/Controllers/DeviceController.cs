@@ -92,8 +92,8 @@ namespace Torritix.Services.PHome.Web.Controllers
             {
                 code = code.Substring(1, code.Length - 1);
             }
-            result = result+ "<br/><br/>"+ProgressDetails.ERRORCODE+" : " + code; 
-            return result.Replace("<device name>", deviceName);
+            result = result+ "<br/><br/>"+ProgressDetails.ERRORCODE+" : " + HttpUtility.HtmlEncode(code); 
+            return result.Replace("<device name>", HttpUtility.HtmlEncode(deviceName));
         }
 
         /// <summary>
@@ -204,6 +204,7 @@ namespace Torritix.Services.PHome.Web.Controllers
         /// Edit Credential page.
         /// </summary>
         /// <returns>View name</returns>
+        [DISAdminAuthorize]
         public ActionResult EditCredential()
         {
             string serviceTag = Request.QueryString["ServiceTag"];
