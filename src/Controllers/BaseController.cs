@@ -99,8 +99,8 @@ namespace Torritix.Services.PHome.Web.Controllers
                 // Views get 1 when a cloud API key is present and 0 otherwise, not a boolean.
                 ViewBag.IsCloudUIEnable = string.IsNullOrEmpty(cloudUIModel.CloudUIInfo.CloudApiKey) ? 0 : 1;
                 SetPageInfor(new PageInfo());
-                // An exception thrown once the action has started also lands in the handlers below,
-                // which then log and redirect without running the action again.
+                // An exception thrown once base.ExecuteCore has started the action's filters and the
+                // action also lands in the handlers below, which then log and redirect without a rerun.
                 actionStarted = true;
                 base.ExecuteCore();
             }
